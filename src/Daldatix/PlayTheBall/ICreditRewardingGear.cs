@@ -1,3 +1,6 @@
+/*
+ * A gear that exposes onCreditRewarded for listeners to its credit rewards.
+ */
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -15,7 +18,7 @@ namespace Daldatix.PlayTheBall
     /// <summary>
     /// 表示可领取积分的装置。
     /// </summary>
-    public interface ICreditRewardingGear
+    public interface ICreditRewardingGear : IGear
     {
         /// <summary>
         /// 当领取积分时触发。推荐在领取后就处于不再可领取的状态。

@@ -35,7 +35,7 @@ namespace Daldatix.PlayTheBall.Gears
         {
             int intDir = (int)dir;
             // A value k becomes k + 1, and NegativeX wraps to the zero value.
-            return (Redirector.Direction)(intDir == (int)Redirector.Direction.NegativeX ? 0 : intDir + 1);
+            return (Redirector.Direction)(intDir == (int)Redirector.Direction.Left ? 0 : intDir + 1);
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Daldatix.PlayTheBall.Gears
             simpleObject.onCollide.AddListener(OnCollide);
         }
 
-        private void OnCollide(GameObject sphere)
+        private void OnCollide(Collision collision)
         {
             GameAudios.instance.simpleObject_Collide.Play();
         }

@@ -76,7 +76,7 @@ namespace Daldatix.PlayTheBall.UI.Views {
             long starCollectionRequisite = _starRequisite - PlayerManager.instance.stars;
             string starRequisiteHintText = language.GetText("ui/level-selector/crystal-requisite")
                 .Replace("$(stars)", starCollectionRequisite.ToString());
-            if (starCollectionRequisite == 1 && language.currentLanguage == Language.ChineseSimplified) {
+            if (starCollectionRequisite == 1 && language.currentLanguage == Language.English) {
                 starRequisiteHintText = starRequisiteHintText.Replace("Stars", "Star");
             }
             _starRequisiteHint.GetComponent<Text>().text = starRequisiteHintText;

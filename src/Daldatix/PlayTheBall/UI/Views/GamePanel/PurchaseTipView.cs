@@ -1,8 +1,10 @@
 using Daldatix.PlayTheBall.Advertisement;
+using Daldatix.PlayTheBall.LevelCreator.Widgets;
 using Daldatix.PlayTheBall.Localization;
 using Daldatix.PlayTheBall.UI.Widgets;
 using System.Collections;
 using UnityEngine;
+using MessageBox = Daldatix.PlayTheBall.LevelCreator.Widgets.MessageBoxController;
 
 namespace Daldatix.PlayTheBall.UI.Views.GamePanel {
 

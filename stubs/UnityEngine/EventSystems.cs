@@ -1,0 +1,184 @@
+// Stand-in for Unity's UnityEngine.EventSystems (EventSystem with the standalone input module's mouse handling, raycasters, pointer events).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.EventSystems
+{
+    public interface IEventSystemHandler { }
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IInitializePotentialDragHandler : IEventSystemHandler { void OnInitializePotentialDrag(PointerEventData eventData); }
+    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem) { }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public enum InputButton { Left, Right, Middle }
+        public Vector2 position, pressPosition, delta;
+        public bool dragging, eligibleForClick, useDragThreshold;
+        public GameObject pointerPress, rawPointerPress, pointerDrag;
+        public RaycastResult pointerCurrentRaycast, pointerPressRaycast;
+        public InputButton button;
+        public int clickCount;
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+    }
+
+    public struct RaycastResult
+    {
+        public GameObject gameObject;
+        public BaseRaycaster module;
+        public float distance;
+        public Vector3 worldPosition, worldNormal;
+        public Vector2 screenPosition;
+    }
+
+    public abstract class BaseRaycaster : MonoBehaviour
+    {
+        public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
+    }
+
+    [RequireComponent(typeof(Camera))]
+    public class PhysicsRaycaster : BaseRaycaster
+    {
+        public LayerMask eventMask = -1;
+
+        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
+        {
+            var cam = GetComponent<Camera>();
+            if (cam == null) return;
+            foreach (var hit in Physics.RaycastAll(cam.ScreenPointToRay(eventData.position), Mathf.Infinity, cam.cullingMask & eventMask).OrderBy(h => h.distance))
+                resultAppendList.Add(new RaycastResult { gameObject = hit.collider.gameObject, module = this, distance = hit.distance,
+                    worldPosition = hit.point, worldNormal = hit.normal, screenPosition = eventData.position });
+        }
+    }
+
+    public static class ExecuteEvents
+    {
+        public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
+        public static readonly EventFunction<IPointerDownHandler> pointerDownHandler = (h, e) => h.OnPointerDown((PointerEventData)e);
+        public static readonly EventFunction<IPointerUpHandler> pointerUpHandler = (h, e) => h.OnPointerUp((PointerEventData)e);
+        public static readonly EventFunction<IPointerClickHandler> pointerClickHandler = (h, e) => h.OnPointerClick((PointerEventData)e);
+        public static readonly EventFunction<IInitializePotentialDragHandler> initializePotentialDrag = (h, e) => h.OnInitializePotentialDrag((PointerEventData)e);
+        public static readonly EventFunction<IBeginDragHandler> beginDragHandler = (h, e) => h.OnBeginDrag((PointerEventData)e);
+        public static readonly EventFunction<IDragHandler> dragHandler = (h, e) => h.OnDrag((PointerEventData)e);
+        public static readonly EventFunction<IEndDragHandler> endDragHandler = (h, e) => h.OnEndDrag((PointerEventData)e);
+
+        // Handlers on the object: components of type T, Behaviours only when enabled on an active object.
+        static List<T> Handlers<T>(GameObject go) => go == null ? new List<T>() : go.GetComponents<Component>()
+            .Where(c => c is T && (!(c is Behaviour b) || b.enabled && b.gameObject.activeInHierarchy)).Cast<T>().ToList();
+
+        public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
+        {
+            var handlers = Handlers<T>(target);
+            foreach (var h in handlers)
+                try { functor(h, eventData); } catch (Exception ex) { Debug.LogException(ex); }
+            return handlers.Count > 0;
+        }
+
+        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
+        {
+            for (var t = root == null ? null : root.transform; t != null; t = t.parent)
+                if (Execute(t.gameObject, eventData, callbackFunction)) return t.gameObject;
+            return null;
+        }
+
+        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
+        {
+            for (var t = root == null ? null : root.transform; t != null; t = t.parent)
+                if (Handlers<T>(t.gameObject).Count > 0) return t.gameObject;
+            return null;
+        }
+    }
+
+    public class EventSystem : MonoBehaviour
+    {
+        static EventSystem _current;
+        public static EventSystem current { get => _current; set => _current = value; }
+        public int pixelDragThreshold = 10;
+        PointerEventData _mouse;
+
+        void OnEnable() { if (_current == null) _current = this; }
+        void OnDisable() { if (_current == this) _current = null; }
+
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            foreach (var r in FindObjectsOfType<BaseRaycaster>())
+                if (r.enabled && r.gameObject.activeInHierarchy) r.Raycast(eventData, raycastResults);
+            var sorted = raycastResults.OrderBy(r => r.distance).ToList();
+            raycastResults.Clear();
+            raycastResults.AddRange(sorted);
+        }
+
+        // The standalone input module's mouse processing for the left button.
+        void Update()
+        {
+            if (_current != this) return;
+            Vector2 pos = Input.mousePosition;
+            var e = _mouse ?? (_mouse = new PointerEventData(this) { position = pos });
+            e.delta = pos - e.position;
+            e.position = pos;
+            var hits = new List<RaycastResult>();
+            RaycastAll(e, hits);
+            e.pointerCurrentRaycast = hits.FirstOrDefault(h => h.gameObject != null);
+            var over = e.pointerCurrentRaycast.gameObject;
+            if (Input.GetMouseButtonDown(0)) Press(e, over);
+            if (Input.GetMouseButtonUp(0)) Release(e, over);
+            Drag(e, pixelDragThreshold);
+        }
+
+        internal static void Press(PointerEventData e, GameObject over)
+        {
+            e.eligibleForClick = true;
+            e.delta = Vector2.zero;
+            e.dragging = false;
+            e.useDragThreshold = true;
+            e.pressPosition = e.position;
+            e.pointerPressRaycast = e.pointerCurrentRaycast;
+            e.pointerPress = ExecuteEvents.ExecuteHierarchy(over, e, ExecuteEvents.pointerDownHandler)
+                ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);
+            e.rawPointerPress = over;
+            e.clickCount = 1;
+            e.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(over);
+            if (e.pointerDrag != null) ExecuteEvents.Execute(e.pointerDrag, e, ExecuteEvents.initializePotentialDrag);
+        }
+
+        internal static void Drag(PointerEventData e, int threshold)
+        {
+            if (e.delta.sqrMagnitude == 0 || e.pointerDrag == null) return;
+            if (!e.dragging && (!e.useDragThreshold || (e.pressPosition - e.position).sqrMagnitude >= threshold * threshold))
+            {
+                ExecuteEvents.Execute(e.pointerDrag, e, ExecuteEvents.beginDragHandler);
+                e.dragging = true;
+            }
+            if (!e.dragging) return;
+            if (e.pointerPress != e.pointerDrag)
+            {
+                ExecuteEvents.Execute(e.pointerPress, e, ExecuteEvents.pointerUpHandler);
+                e.eligibleForClick = false;
+                e.pointerPress = e.rawPointerPress = null;
+            }
+            ExecuteEvents.Execute(e.pointerDrag, e, ExecuteEvents.dragHandler);
+        }
+
+        internal static void Release(PointerEventData e, GameObject over)
+        {
+            ExecuteEvents.Execute(e.pointerPress, e, ExecuteEvents.pointerUpHandler);
+            if (e.eligibleForClick && e.pointerPress != null && e.pointerPress == ExecuteEvents.GetEventHandler<IPointerClickHandler>(over))
+                ExecuteEvents.Execute(e.pointerPress, e, ExecuteEvents.pointerClickHandler);
+            e.eligibleForClick = false;
+            e.pointerPress = e.rawPointerPress = null;
+            if (e.pointerDrag != null && e.dragging) ExecuteEvents.Execute(e.pointerDrag, e, ExecuteEvents.endDragHandler);
+            e.dragging = false;
+            e.pointerDrag = null;
+        }
+    }
+}

@@ -1,0 +1,57 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Reflection;
+using Daldatix.PlayTheBall;
+using Daldatix.PlayTheBall.Localization;
+using Example;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    // Each test runs as a fresh start of the game: a new scene, new PlayerPrefs (or those of an earlier
+    // run when its data path is given) and the game's singletons as a new process has them.
+    static class Support
+    {
+        const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+        public static string NewProcess(string dataPath = null)
+        {
+            dataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "ptb-tests", Guid.NewGuid().ToString("N"));
+            Host.Reset(dataPath);
+            // Statics of the game's classes (and the plug-ins built with them) start anew too.
+            foreach (var type in typeof(GameController).Assembly.GetTypes())
+                foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (field.IsLiteral || type.IsGenericTypeDefinition)
+                        continue;
+                    if (field.GetValue(null) is IList list)
+                        list.Clear();
+                    else if (!field.IsInitOnly)
+                        field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+                }
+            // LevelManager before PlayerManager: PlayerManager's constructor listens to it.
+            foreach (var singleton in new object[] { LevelManager.instance, PlayerManager.instance, Settings.instance,
+                GearFactory.instance, LanguageManager.instance })
+            {
+                foreach (var field in singleton.GetType().GetFields(Members))
+                    if (typeof(Delegate).IsAssignableFrom(field.FieldType))
+                        field.SetValue(singleton, null);
+                singleton.GetType().GetConstructor(Members, null, Type.EmptyTypes, null).Invoke(singleton, null);
+            }
+            return dataPath;
+        }
+
+        // Starts the Game scene and runs it until the main menu shows.
+        public static GameScene StartGame(string dataPath = null)
+        {
+            NewProcess(dataPath);
+            var scene = GameScene.Build();
+            Host.RunSeconds(3);
+            return scene;
+        }
+    }
+}
