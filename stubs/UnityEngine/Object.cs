@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Object, ScriptableObject, the plain asset types and the script attributes.
+// Stand-in for Unity's UnityEngine.Object, ScriptableObject, the plain asset types, audio and the script attributes.
 using System;
 using System.Collections.Generic;
 
@@ -109,11 +109,8 @@ namespace UnityEngine
         public RequireComponent(Type requiredComponent, Type requiredComponent2 = null, Type requiredComponent3 = null)
         { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
     }
-}
 
-namespace UnityEngine
-{
-    // Stand-in for Unity's audio: nothing is heard; plays are counted.
+    // Audio: nothing is heard; plays are counted.
     public class AudioSource : Behaviour
     {
         public int playCount { get; private set; }

@@ -306,7 +306,7 @@ namespace Daldatix.PlayTheBall
             Camera mainCamera = Camera.allCameras[0];
             Camera forefrontCamera = Camera.allCameras[1];
             
-            while (!Mathf.Approximately(mainCamera.orthographicSize, target))
+            do
             {
                 float distance = Mathf.Lerp(
                     mainCamera.orthographicSize,
@@ -315,7 +315,7 @@ namespace Daldatix.PlayTheBall
                 mainCamera.orthographicSize = distance;
                 forefrontCamera.orthographicSize = distance;
                 yield return null;
-            }
+            } while (!Mathf.Approximately(mainCamera.orthographicSize, target));
             _changeCameraDisCoroutine = null;
         }
 
