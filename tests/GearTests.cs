@@ -34,12 +34,29 @@ namespace Tests
 
         T Gear<T>(Map map) where T : Component => map.root.GetComponentsInChildren<T>().First();
         static List<string> Triggers(Component gear) => gear.GetComponentInChildren<Animator>().triggers;
+        Rigidbody Ball(float x, float z, Vector3 v)
+        {
+            var b = s.gameController.CreateSphere().GetComponent<Rigidbody>();
+            b.transform.position = new Vector3(x, 0.5f, z);
+            b.velocity = v;
+            return b;
+        }
+
+        static Rigidbody Stray(Vector3 v)
+        {
+            var r = new GameObject("Stray", typeof(Rigidbody), typeof(SphereCollider)).GetComponent<Rigidbody>();
+            r.velocity = v;
+            return r;
+        }
+
+        static void Enter(Component gear, Component other) => gear.SendMessage("OnTriggerEnter", other.GetComponent<Collider>());
+
         static Vector3 R(Vector3 p) => new Vector3(Mathf.Round(p.x * 10), Mathf.Round(p.y * 10), Mathf.Round(p.z * 10)) / 10;
         static IEnumerable<Vector3> Track() => Object.FindObjectOfType<TrackIndicator>().points.Select(R);
         static int Vibrations => MMVibrationManager.requests.Count;
 
         [Fact]
-        public void PadsAndObstaclesPayOnceWithTheirFeedback()
+        public void PadsAndObstaclesPayWithTheirFeedback()
         {
             var map = Play(G(0, 0, -9), G(21, 0, -4), G(10, 0, -2), G(3, 0, 0), G(4, 0, 2), G(18, 0, 4), G(5, 0, 6), G(1, 0, 8));
             var a = s.gameAudios;
@@ -49,7 +66,7 @@ namespace Tests
             var at = default((int, float));
             s.gameController.onDestinationReached.AddListener(d => at = (s.effectManager.effectCount, Mathf.Round(ball.velocity.z)));
 
-            PlayTests.Shoot(Vector3.forward);
+            Pointer.Shoot(Vector3.forward);
             Host.RunSeconds(1);
 
             Assert.True(end.Value.success);
@@ -68,10 +85,10 @@ namespace Tests
             var emitter = Gear<Emitter>(map);
             var portals = map.root.GetComponentsInChildren<Portal>();
 
-            PlayTests.Aim(Vector3.forward);
+            Pointer.Aim(Vector3.forward);
             Assert.Equal(new[] { new Vector3(0, 1, -6), new Vector3(0, 1, -3), new Vector3(0, 0.5f, -2), new Vector3(4, 0.5f, -2), new Vector3(-3.9f, 0.5f, 4), new Vector3(-2, 0.5f, 4) },
                 Track());
-            PlayTests.Release();
+            Pointer.Release();
             Host.RunSeconds(2);
 
             Assert.True(end.Value.success);
@@ -93,9 +110,9 @@ namespace Tests
             Assert.Equal(new[] { Redirector.Direction.Right, Redirector.Direction.Back, Redirector.Direction.Left, Redirector.Direction.Front, Redirector.Direction.Right }, turns);
             Assert.Equal(5, s.gameAudios.redirector_ChangeDirection.playCount);
 
-            PlayTests.Aim(Vector3.forward);
+            Pointer.Aim(Vector3.forward);
             Assert.Equal(new Vector3(4, 0.5f, 0), Track().Last());
-            PlayTests.Release();
+            Pointer.Release();
             Host.RunSeconds(1);
             Assert.True(end.Value.success);
             Assert.Equal(new[] { "Activate", "Emit" }, Triggers(redirector));
@@ -111,12 +128,13 @@ namespace Tests
             GameObject copy = null;
             dup.onDuplicate.AddListener((a, b) => copy = b);
 
-            PlayTests.Shoot(Vector3.forward);
-            while (copy == null)
+            Pointer.Shoot(Vector3.forward);
+            for (int i = 0; i < 60 && copy == null; i++)
                 Host.RunFrames(1);
             Assert.Equal(important + 1, s.gameController.importantRigidbodies.Count);
-            Assert.InRange(copy.transform.position.z, -1.1f, -0.8f);
-            Assert.Equal(new Vector3(0, 0.5f, 0), copy.transform.position - new Vector3(0, 0, copy.transform.position.z));
+            var at = copy.transform.position;
+            Assert.Equal((0f, 0.5f), (at.x, at.y));
+            Assert.InRange(at.z, -1.1f, -0.8f);
             Assert.Equal(original.GetComponent<Rigidbody>().velocity, copy.GetComponent<Rigidbody>().velocity);
             Assert.Equal(new[] { "Duplicate" }, Triggers(dup));
             Assert.Equal(1, s.gameAudios.duplicator_Emit.playCount);
@@ -137,9 +155,9 @@ namespace Tests
             var emits = Triggers(Gear<SphereGeneratorView>(map));
             var ball = s.gameController.birthPointSphere;
 
-            PlayTests.Aim(Vector3.forward);
+            Pointer.Aim(Vector3.forward);
             Assert.Equal(new Vector3(0, 1, -1), Track().Last());
-            PlayTests.Release();
+            Pointer.Release();
             Host.RunSeconds(2);
             Assert.True(s.gameController.playing);
             Assert.Equal(new Vector3(0, 0.5f, 0), ball.transform.position);
@@ -147,7 +165,7 @@ namespace Tests
             Assert.Same(ball, Launcher.selected.targetRigidbody.gameObject);
             Assert.Equal(1, s.gameAudios.stopper_Stop.playCount);
 
-            PlayTests.Shoot(Vector3.forward, 3.1f, 3.3f);
+            Pointer.Shoot(Vector3.forward, 3.1f, 3.3f);
             Host.RunSeconds(2);
             Assert.True(end.Value.success);
             Assert.Equal(new[] { "Activate", "Deactivate" }, Triggers(stopper));
@@ -164,8 +182,8 @@ namespace Tests
             effects.maximumEffectCount = 2;
             System.Func<TimedEffectController[]> live = Object.FindObjectsOfType<TimedEffectController>;
 
-            PlayTests.Shoot(Vector3.forward);
-            while (s.gameAudios.simpleObject_Collide.playCount < 2)
+            Pointer.Shoot(Vector3.forward);
+            for (int i = 0; i < 60 && s.gameAudios.simpleObject_Collide.playCount < 2; i++)
                 Host.RunFrames(1);
             Assert.Equal(2, effects.effectCount);
             var used = live();
@@ -177,6 +195,75 @@ namespace Tests
             Assert.Equal(0, effects.effectCount);
             Assert.Empty(live());
             Assert.All(used, e => Assert.StartsWith("Pool [" + e.name.Replace("(Clone)", ""), e.transform.parent.name));
+        }
+
+        [Fact]
+        public void TriggerGearsActOnTheirOwnTermsAndPayOnce()
+        {
+            var map = Play(G(0, 0, -8), G(21, -6, 0), G(10, -3, 0, 90), G(3, 0, 0), G(2, 3, 0), G(6, 6, 0, 180));
+            Component acc = Gear<Accelerator>(map), dir = Gear<DirectionalAccelerator>(map), gen = Gear<SphereGenerator>(map), emitter = Gear<Emitter>(map);
+            var stray = Stray(Vector3.forward);
+            var held = map.root.GetComponentInChildren<SphereGenerator>().transform.position + new Vector3(0, 0.5f, 0);
+            var genBall = Object.FindObjectsOfType<Sphere>().Single(b => b.transform.position == held).GetComponent<Rigidbody>();
+
+            foreach (var gear in new[] { acc, dir, emitter })
+                Enter(gear, stray);
+            Assert.Equal(Vector3.forward, stray.velocity);
+            var a = Ball(0, 8, new Vector3(0, 0, 4));
+            var still = Ball(2, 8, Vector3.zero);
+            var d = Ball(4, 8, new Vector3(0, 0, 4));
+            foreach (var (gear, ball) in new[] { (acc, a), (acc, a), (acc, still), (dir, d), (dir, d) })
+                Enter(gear, ball);
+            Assert.Equal((new Vector3(0, 0, 44), Vector3.zero, new Vector3(40, 0, 4)), (R(a.velocity), still.velocity, R(d.velocity)));
+            Assert.Equal(20u, s.gameController.credits);
+
+            Enter(Gear<Crystal>(map), stray);
+            Enter(Gear<Crystal>(map), a);
+            Assert.Equal((1u, 60u), (s.gameController.pickedCrystals, s.gameController.credits));
+
+            Enter(gen, s.ground.transform);
+            Enter(gen, genBall);
+            Assert.True(genBall.isKinematic);
+            Enter(gen, stray);
+            Enter(gen, a);
+            var e1 = Ball(6, 8, new Vector3(0, 0, 6));
+            var e2 = Ball(6, 8, new Vector3(0, 0, 6));
+            Enter(emitter, e1);
+            Enter(emitter, e2);
+            Assert.True(e1.isKinematic);
+            Assert.Equal((false, new Vector3(0, 0, 6)), (e2.isKinematic, e2.velocity));
+            Host.RunSeconds(0.4f);
+            Assert.Equal((new Vector3(0, 0, 5), new Vector3(0, 0, -6)), (R(genBall.velocity), R(e1.velocity)));
+            Assert.Equal(75u, s.gameController.credits);
+        }
+
+        [Fact]
+        public void CollisionGearsTakeTheFirstPlayerBallOnly()
+        {
+            var map = Play(G(0, 0, -8), G(1, -6, 0), G(1, 6, 0), G(12, -3, 4), G(4, 3, 4), G(17, 0, 4));
+            var rebounder = Gear<Rebounder>(map);
+            rebounder.velocityMultiplier = 1.5f;
+            var arrived = 0;
+            s.gameController.onDestinationReached.AddListener(dd => arrived++);
+            var v = new Vector3(0, 0, 8);
+
+            var first = Ball(-6, -3, v);
+            var second = Ball(-6, -5, v);
+            var stray = Stray(v);
+            stray.transform.position = new Vector3(6, 0.5f, -3);
+            var r1 = Ball(3, 1, v);
+            var r2 = Ball(3, -1, v);
+            var portalled = Ball(0, 1, v);
+            var domino = Ball(-3, 1, v);
+            Host.RunSeconds(0.5f);
+
+            Assert.Equal(1, arrived);
+            Assert.True(first == null && second != null);
+            Assert.Single(s.gameController.remainingDestinations);
+            Assert.Equal((12f, 12f), (r1.velocity.z, r2.velocity.z));
+            Assert.Equal(10u, s.gameController.credits);
+            Assert.Equal(0, s.gameAudios.portal_Enter.playCount + s.gameAudios.domino_Collide.playCount);
+            Assert.Equal(new Vector3(0, 0.5f, 5), R(portalled.transform.position));
         }
     }
 }

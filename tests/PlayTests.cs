@@ -2,7 +2,6 @@ using System.Linq;
 using Daldatix.PlayTheBall;
 using Daldatix.PlayTheBall.Player;
 using Daldatix.PlayTheBall.UI.Views;
-using Daldatix.PlayTheBall.UI.Widgets;
 using Example;
 using UnityEngine;
 using UnityEngine.UI;
@@ -10,16 +9,18 @@ using Xunit;
 
 namespace Tests
 {
-    public class PlayTests
+    // The player's pointer on the ground of the Game scene.
+    static class Pointer
     {
-        // A press on the ground `near` units from the resting ball toward `dir` and a move to `far`; then the release.
+        public static void Press(Vector3 at) { Host.MouseDown(Host.ScreenPoint(at)); Host.RunFrames(1); }
+        public static void Move(Vector3 to) { Host.MouseMove(Host.ScreenPoint(to)); Host.RunFrames(1); }
+
+        // A press on the ground `near` units from the selected launcher's ball toward `dir` and a move to `far`; then the release.
         public static void Aim(Vector3 dir, float near = 3.5f, float far = 4f)
         {
             var ball = Launcher.selected.targetRigidbody.transform.position;
-            Host.MouseDown(Host.ScreenPoint(ball + dir * near));
-            Host.RunFrames(1);
-            Host.MouseMove(Host.ScreenPoint(ball + dir * far));
-            Host.RunFrames(1);
+            Press(ball + dir * near);
+            Move(ball + dir * far);
         }
 
         public static void Release()
@@ -29,7 +30,10 @@ namespace Tests
         }
 
         public static void Shoot(Vector3 dir, float near = 3.5f, float far = 4f) { Aim(dir, near, far); Release(); }
+    }
 
+    public class PlayTests
+    {
         static string Text(Component c, string path) => c.transform.Find(path).GetComponent<Text>().text;
 
         static void AssertResting(GameScene s)
@@ -58,7 +62,7 @@ namespace Tests
             AssertResting(s);
             var launchSound = s.gameAudios.launcher_Launch.playCount;
 
-            Shoot(Vector3.forward);
+            Pointer.Shoot(Vector3.forward);
             var ball = s.gameController.importantRigidbodies.Single();
             Assert.False(ball.isKinematic);
             Assert.True(Vector3.Distance(new Vector3(0, 0, 16), ball.velocity) < 1e-3f);
@@ -79,7 +83,7 @@ namespace Tests
             Assert.Equal("2", LevelManager.instance.lastPlayedLevel);
             AssertResting(s);
 
-            Shoot(Vector3.forward);
+            Pointer.Shoot(Vector3.forward);
             Host.RunSeconds(3);
             Assert.True(note.gameObject.activeSelf);
             Assert.Equal("+1", Text(note, "NewStars"));
@@ -101,7 +105,7 @@ namespace Tests
         {
             var s = PlayFromMenu();
             var root = s.gameController.map.root;
-            Shoot(Vector3.left);
+            Pointer.Shoot(Vector3.left);
             Host.RunSeconds(3);
             Assert.Equal(1, s.gameAudios.level_Failed.playCount);
             Assert.True(root == null);
@@ -109,6 +113,36 @@ namespace Tests
             Assert.Equal("1", s.gameController.levelName);
             AssertResting(s);
             Assert.False(LevelManager.instance.GetInfo("2").unlocked);
+        }
+
+        [Fact]
+        public void OnlyTheSelectedLauncherLaunchesAndOnlyBeyondItsRadius()
+        {
+            var s = PlayFromMenu();
+            var ball = s.gameController.birthPointSphere.GetComponent<Rigidbody>();
+            var launcher = Launcher.selected;
+            var track = Object.FindObjectOfType<LauncherView>().transform.Find("TrackIndicator").gameObject;
+
+            Pointer.Shoot(Vector3.forward, 1, 2);
+            Pointer.Aim(Vector3.forward);
+            Assert.True(track.activeSelf);
+            var p = ball.transform.position;
+            Pointer.Move(p + Vector3.forward);
+            Assert.False(track.activeSelf);
+            Pointer.Release();
+            Launcher.selected = null;
+            Pointer.Press(p + Vector3.forward * 4);
+            Pointer.Move(p + Vector3.forward * 5);
+            Pointer.Release();
+            Assert.True(ball.isKinematic && launcher != null);
+
+            Host.Click(launcher.gameObject);
+            Assert.Same(launcher, Launcher.selected);
+            Assert.Equal(1, s.gameAudios.button_Click.playCount);
+            Pointer.Press(s.gameController.map.destinations[0].transform.position);
+            Pointer.Move(p + Vector3.forward * 4);
+            Pointer.Release();
+            Assert.Equal(16, ball.velocity.z, 3);
         }
     }
 }

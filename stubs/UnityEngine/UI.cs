@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.UI (controls hold their values and raise their events; nothing is drawn).
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -62,16 +63,35 @@ namespace UnityEngine.UI
         [SerializeField] bool m_IsOn;
         public UnityEvent<bool> onValueChanged = new UnityEvent<bool>();
 
+        public ToggleGroup group;
+
+        // In an active group: turning on turns the others off first; the last one on stays on unless the group allows none.
         public bool isOn
         {
             get => m_IsOn;
-            set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
+            set
+            {
+                if (m_IsOn == value) return;
+                m_IsOn = value;
+                if (group != null && group.isActiveAndEnabled && isActiveAndEnabled)
+                {
+                    var others = FindObjectsOfType<Toggle>().Where(t => t.group == group && t != this && t.isActiveAndEnabled).ToList();
+                    if (value) foreach (var t in others) t.isOn = false;
+                    else if (!group.allowSwitchOff && !others.Any(t => t.isOn)) m_IsOn = true;
+                }
+                onValueChanged.Invoke(m_IsOn);
+            }
         }
 
         public void OnPointerClick(PointerEventData eventData)
         {
             if (eventData.button == PointerEventData.InputButton.Left && IsInteractable()) isOn = !isOn;
         }
+    }
+
+    public class ToggleGroup : MonoBehaviour
+    {
+        public bool allowSwitchOff;
     }
 
     public class Slider : Selectable
