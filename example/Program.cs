@@ -14,12 +14,15 @@ namespace Example
 
             Host.Reset();
             GameScene game = null;
+            LevelCreatorScene creator = null;
             if (scene == "LevelCreator")
-                LevelCreatorScene.Build();
+                creator = LevelCreatorScene.Build();
             else
                 game = GameScene.Build();
             Host.RunSeconds(seconds);
-            if (game != null)
+            if (creator != null)
+                Debug.Log("Level creator: " + creator.creator.mode + " mode, gears in the list: " + GearFactory.instance.prefabs.Count);
+            else
                 Debug.Log("View: " + game.uiController.currentView?.name + ", map: " + game.gameController.levelName
                     + ", levels: " + LevelManager.instance.gameLevelNames.Count);
             Host.Quit();

@@ -17,10 +17,18 @@ namespace Tests
     static class Support
     {
         const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        static readonly string DataRoot = Path.Combine(Path.GetTempPath(), "ptb-tests");
+
+        // The PlayerPrefs folders of an earlier run go.
+        static Support()
+        {
+            if (Directory.Exists(DataRoot))
+                Directory.Delete(DataRoot, true);
+        }
 
         public static string NewProcess(string dataPath = null)
         {
-            dataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "ptb-tests", Guid.NewGuid().ToString("N"));
+            dataPath = dataPath ?? Path.Combine(DataRoot, Guid.NewGuid().ToString("N"));
             Host.Reset(dataPath);
             // Statics of the game's classes (and the plug-ins built with them) start anew too.
             foreach (var type in typeof(GameController).Assembly.GetTypes())

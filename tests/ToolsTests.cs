@@ -12,9 +12,8 @@ namespace Tests
         [Fact]
         public void MapHelperNumbersTheListedOldLevelsFrom13()
         {
-            Support.NewProcess();
+            var dir = Directory.CreateDirectory(Support.NewProcess()).FullName;
             var cwd = Environment.CurrentDirectory;
-            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ptb-tests", Guid.NewGuid().ToString("N"))).FullName;
             try
             {
                 Environment.CurrentDirectory = dir;

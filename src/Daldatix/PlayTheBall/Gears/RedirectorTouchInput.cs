@@ -34,7 +34,7 @@ namespace Daldatix.PlayTheBall.Gears
         Redirector.Direction GetNextDirection(Redirector.Direction dir)
         {
             int intDir = (int)dir;
-            // A value k becomes k + 1, and NegativeX wraps to the zero value.
+            // A value k becomes k + 1, and Left wraps to the zero value.
             return (Redirector.Direction)(intDir == (int)Redirector.Direction.Left ? 0 : intDir + 1);
         }
     }
