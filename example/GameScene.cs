@@ -15,8 +15,6 @@ namespace Example
     // The roots of the game's scene, as a Unity scene would hold them.
     public class GameScene
     {
-        public Camera mainCamera, forefrontCamera;
-        public EventSystem eventSystem;
         public GameObject ground;
         public GameController gameController;
         public EffectManager effectManager;
@@ -32,9 +30,9 @@ namespace Example
         public static GameScene Build()
         {
             var s = new GameScene();
-            s.mainCamera = CreateCamera("Main Camera", true);
-            s.forefrontCamera = CreateCamera("Forefront Camera", false);
-            s.eventSystem = Create<EventSystem>("EventSystem");
+            CreateCamera("Main Camera", true);
+            CreateCamera("Forefront Camera", false);
+            Create<EventSystem>("EventSystem");
             s.ground = CreateGround();
             s.gameController = CreateGameController();
             s.effectManager = CreateEffectManager();
@@ -69,7 +67,6 @@ namespace Example
         internal static Camera CreateCamera(string name, bool main)
         {
             var camera = Create<Camera>(name);
-            camera.orthographic = true;
             camera.orthographicSize = 10;
             camera.transform.position = new Vector3(0, 20, 0);
             camera.transform.rotation = Quaternion.Euler(90, 0, 0);

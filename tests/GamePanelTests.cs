@@ -15,17 +15,6 @@ namespace Tests
 {
     public class GamePanelTests
     {
-        static GameScene PlayLevel1()
-        {
-            var s = Support.StartGame();
-            ((MainMenuView)s.uiController.mainMenu).PlayLastLevel();
-            Host.RunSeconds(3);
-            Assert.IsType<GamePanelView>(s.uiController.currentView);
-            return s;
-        }
-
-        static string Label(Component view, string path) => view.transform.Find(path).GetComponent<Text>().text;
-
         // The guide skin runs from the birth point along the level's tip path, then the panel comes back.
         static void AssertTipPathPlays(GameScene s, GamePanelView panel)
         {
@@ -52,7 +41,7 @@ namespace Tests
         [Fact]
         public void PauseShowsTheLevelThenRestartAndAbort()
         {
-            var s = PlayLevel1();
+            var s = Support.PlayFromMenu();
             var ui = s.uiController;
             var panel = ui.GetView<GamePanelView>();
             var pause = ui.GetView<PauseView>();
@@ -60,8 +49,8 @@ namespace Tests
             ui.NavigateTo(pause);
             Host.RunFrames(2);
             Assert.False(Physics.autoSimulation);
-            Assert.Equal("LEVEL 1", Label(pause, "LevelLabel"));
-            Assert.Equal("CREDITS: 0", Label(pause, "CreditsLabel"));
+            Assert.Equal("LEVEL 1", Support.Text(pause, "LevelLabel"));
+            Assert.Equal("CREDITS: 0", Support.Text(pause, "CreditsLabel"));
 
             ui.BackToLastView();
             Assert.True(Physics.autoSimulation);
@@ -85,7 +74,7 @@ namespace Tests
         [Fact]
         public void TipPathBoughtWithEnoughCrystalsPlaysThenPlaysAgain()
         {
-            var s = PlayLevel1();
+            var s = Support.PlayFromMenu();
             var panel = s.uiController.GetView<GamePanelView>();
             PlayerManager.instance.crystals = 20;
 
@@ -108,7 +97,7 @@ namespace Tests
         [Fact]
         public void TooFewCrystalsAskThenLeadToTheCrystalPanelAndRetry()
         {
-            var s = PlayLevel1();
+            var s = Support.PlayFromMenu();
             var ui = s.uiController;
             var panel = ui.GetView<GamePanelView>();
             var buy = ui.GetView<PurchaseTipView>();
@@ -119,7 +108,7 @@ namespace Tests
 
             buy.GetWithCrystal();
             Assert.True(box.activeSelf);
-            Assert.Equal("Crytals are not enough. Go to crystal purchase panel?", Label(box.transform, "Panel/Text"));
+            Assert.Equal("Crytals are not enough. Go to crystal purchase panel?", Support.Text(box.transform, "Panel/Text"));
             Press(buy, "Cancel");
             Assert.False(box.activeSelf);
             Assert.Same(buy, ui.currentView);
@@ -146,7 +135,7 @@ namespace Tests
         [Fact]
         public void TipPathBoughtWithAnAdvert()
         {
-            var s = PlayLevel1();
+            var s = Support.PlayFromMenu();
             var panel = s.uiController.GetView<GamePanelView>();
             panel.PlayTipPath();
             Host.RunFrames(2);

@@ -3,7 +3,6 @@ using Daldatix.PlayTheBall;
 using Daldatix.PlayTheBall.LevelCreator;
 using Daldatix.PlayTheBall.LevelCreator.Gizmos;
 using Daldatix.PlayTheBall.LevelCreator.Widgets;
-using Daldatix.PlayTheBall.Player;
 using Example;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -46,23 +45,6 @@ namespace Tests
         string[] Gears() => c.mapRoot.Cast<Transform>().Select(t => G(t.GetComponent<GearSelector>().gearId, t.position, t.eulerAngles.y)).ToArray();
 
         static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 1e-3f, expected + " != " + actual);
-
-        static void Drag(Vector3 from, Vector3 to)
-        {
-            Host.MouseDown(Host.ScreenPoint(from));
-            Host.RunFrames(1);
-            Host.MouseMove(Host.ScreenPoint(to));
-            Host.RunFrames(1);
-            Host.MouseUp(Host.ScreenPoint(to));
-            Host.RunFrames(1);
-        }
-
-        static void Shoot(Vector3 dir)
-        {
-            var ball = Launcher.selected.targetRigidbody.transform.position;
-            ball.y = 0;
-            Drag(ball + dir * 3.5f, ball + dir * 4f);
-        }
 
         [Fact]
         public void MapOptionsLoadSaveAndClearThroughTheClipboard()
@@ -123,7 +105,7 @@ namespace Tests
             Assert.True(Shown("Place/Panel") && !Shown("Edit") && !Shown("Gizmos/Delete"));
             var proxy = c.selectedGear;
             Assert.Equal(LayerMask.NameToLayer("Forefront"), proxy.layer);
-            Drag(new Vector3(0, 0.6f, 0), new Vector3(3, 0.6f, 2));
+            Pointer.Drag(new Vector3(0, 0.6f, 0), new Vector3(3, 0.6f, 2));
             Near(new Vector3(3, 0, 2), proxy.transform.position);
 
             Press("Place/Panel/Confirm");
@@ -143,16 +125,16 @@ namespace Tests
         {
             Open("Levels/GameLevels/1");
             var dest = c.mapRoot.GetChild(1).gameObject;
-            Drag(new Vector3(0, 0.5f, 6), new Vector3(0, 0.5f, 6));
+            Pointer.Drag(new Vector3(0, 0.5f, 6), new Vector3(0, 0.5f, 6));
             Assert.Same(dest, c.selectedGear);
-            Drag(new Vector3(0, 0.5f, 6), new Vector3(2.3f, 0.5f, 4.4f));
+            Pointer.Drag(new Vector3(0, 0.5f, 6), new Vector3(2.3f, 0.5f, 4.4f));
             Near(new Vector3(2.3f, 0, 4.4f), dest.transform.position);
             Ui<Toggle>("Gizmos/TranslatePanel/Snapping").isOn = true;
             var size = Ui<InputField>("Gizmos/TranslatePanel/GridSize");
             size.text = "2";
             size.text = "0";
             Assert.Equal(2, ((TranslateGizmo)c.activeGizmo).gridSize);
-            Drag(new Vector3(2.3f, 0.5f, 4.4f), new Vector3(3.5f, 0.5f, 1.2f));
+            Pointer.Drag(new Vector3(2.3f, 0.5f, 4.4f), new Vector3(3.5f, 0.5f, 1.2f));
             Near(new Vector3(4, 0, 2), dest.transform.position);
 
             Host.Click(Ui("Gizmos/Rotate").gameObject);
@@ -271,7 +253,7 @@ namespace Tests
             Host.RunSeconds(2);
             var played = g.map.root;
 
-            Shoot(Vector3.forward);
+            Pointer.Shoot(Vector3.forward);
             Host.RunSeconds(1);
             Assert.True(!g.playing && played != null);
             Host.RunSeconds(1);
@@ -280,7 +262,7 @@ namespace Tests
             Assert.True(g.playing && played == null);
             played = g.map.root;
 
-            Shoot(Vector3.left);
+            Pointer.Shoot(Vector3.left);
             Host.RunSeconds(2);
             Assert.True(g.playing && played == null);
 
@@ -289,14 +271,14 @@ namespace Tests
             record.GetComponent<Daldatix.PlayTheBall.LevelCreator.Play.PathRecordToggle>().onRecorded.AddListener(() => recorded++);
             record.GetComponent<Toggle>().isOn = true;
             Host.RunSeconds(2);
-            Shoot(Vector3.forward);
+            Pointer.Shoot(Vector3.forward);
             Host.RunSeconds(1);
             Assert.Equal(1, recorded);
             var hit = Assert.Single(c.tipPath);
             Assert.InRange(hit.z, 4.5f, 5.5f);
 
             Host.RunSeconds(3);
-            Shoot(Vector3.forward);
+            Pointer.Shoot(Vector3.forward);
             Host.RunFrames(5);
             Press("Play/Stop");
             Assert.Equal(1, recorded);
@@ -326,7 +308,7 @@ namespace Tests
             Near(new Vector3(0, 0.5f, -6), g.birthPointSphere.transform.position);
             var won = false;
             g.onGameEnd.AddListener(r => won = r.success);
-            Shoot(Vector3.forward);
+            Pointer.Shoot(Vector3.forward);
             Host.RunSeconds(1);
             Assert.True(won);
         }

@@ -4,7 +4,6 @@ using Daldatix.PlayTheBall.Player;
 using Daldatix.PlayTheBall.UI.Views;
 using Example;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -19,6 +18,7 @@ namespace Tests
         public static void Aim(Vector3 dir, float near = 3.5f, float far = 4f)
         {
             var ball = Launcher.selected.targetRigidbody.transform.position;
+            ball.y = 0;
             Press(ball + dir * near);
             Move(ball + dir * far);
         }
@@ -30,12 +30,12 @@ namespace Tests
         }
 
         public static void Shoot(Vector3 dir, float near = 3.5f, float far = 4f) { Aim(dir, near, far); Release(); }
+
+        public static void Drag(Vector3 from, Vector3 to) { Press(from); Move(to); Release(); }
     }
 
     public class PlayTests
     {
-        static string Text(Component c, string path) => c.transform.Find(path).GetComponent<Text>().text;
-
         static void AssertResting(GameScene s)
         {
             var ball = s.gameController.birthPointSphere;
@@ -44,21 +44,13 @@ namespace Tests
             Assert.Same(ball.GetComponentInChildren<Launcher>(), Launcher.selected);
         }
 
-        static GameScene PlayFromMenu()
-        {
-            var s = Support.StartGame();
-            ((MainMenuView)s.uiController.mainMenu).PlayLastLevel();
-            Host.RunSeconds(3);
-            return s;
-        }
-
         [Fact]
         public void WinSavesTheRecordUnlocksAndSwipesOn()
         {
-            var s = PlayFromMenu();
+            var s = Support.PlayFromMenu();
             var panel = Assert.IsType<GamePanelView>(s.uiController.currentView);
             var note = panel.transform.Find("SucceededNotification");
-            Assert.Equal("LEVEL 1", Text(panel, "LevelHint/Name"));
+            Assert.Equal("LEVEL 1", Support.Text(panel, "LevelHint/Name"));
             AssertResting(s);
             var launchSound = s.gameAudios.launcher_Launch.playCount;
 
@@ -74,20 +66,20 @@ namespace Tests
             Assert.False(note.gameObject.activeSelf);
             Host.RunSeconds(1);
             Assert.True(note.gameObject.activeSelf);
-            Assert.Equal("LEVEL 1", Text(note, "LevelName"));
+            Assert.Equal("LEVEL 1", Support.Text(note, "LevelName"));
 
             Host.Swipe(note.gameObject, new Vector2(100, 100), new Vector2(100, 300));
             Host.RunSeconds(3);
             Assert.Equal("2", s.gameController.levelName);
-            Assert.Equal("LEVEL 2", Text(panel, "LevelHint/Name"));
+            Assert.Equal("LEVEL 2", Support.Text(panel, "LevelHint/Name"));
             Assert.Equal("2", LevelManager.instance.lastPlayedLevel);
             AssertResting(s);
 
             Pointer.Shoot(Vector3.forward);
             Host.RunSeconds(3);
             Assert.True(note.gameObject.activeSelf);
-            Assert.Equal("+1", Text(note, "NewStars"));
-            Assert.Equal("40", Text(note, "Credits"));
+            Assert.Equal("+1", Support.Text(note, "NewStars"));
+            Assert.Equal("40", Support.Text(note, "Credits"));
             var info = LevelManager.instance.GetInfo("2");
             Assert.Equal((1u, 40u), (info.stars, info.credits));
             Assert.True(LevelManager.instance.GetInfo("3").unlocked);
@@ -103,7 +95,7 @@ namespace Tests
         [Fact]
         public void ABallLeavingTheViewFailsAndRestarts()
         {
-            var s = PlayFromMenu();
+            var s = Support.PlayFromMenu();
             var root = s.gameController.map.root;
             Pointer.Shoot(Vector3.left);
             Host.RunSeconds(3);
@@ -118,7 +110,7 @@ namespace Tests
         [Fact]
         public void OnlyTheSelectedLauncherLaunchesAndOnlyBeyondItsRadius()
         {
-            var s = PlayFromMenu();
+            var s = Support.PlayFromMenu();
             var ball = s.gameController.birthPointSphere.GetComponent<Rigidbody>();
             var launcher = Launcher.selected;
             var track = Object.FindObjectOfType<LauncherView>().transform.Find("TrackIndicator").gameObject;

@@ -16,17 +16,6 @@ namespace Tests
     {
         const string OneStarNeeded = "<size=13>1</size>\nMore\nStar\nNeeded";
 
-        // A start of the game whose barrier falls every `barrier` levels, one star per step.
-        static GameScene Start(string path, int barrier)
-        {
-            Support.NewProcess(path);
-            LevelManager.instance.starBarrierLevelCount = barrier;
-            LevelManager.instance.starBarrierRequisite = 1;
-            var s = GameScene.Build();
-            Host.RunSeconds(3);
-            return s;
-        }
-
         static Transform Content(GameScene s) => s.uiController.GetView<LevelSelectorView>().transform.Find("Levels/Viewport/Content");
 
         static void Win(GameScene s, string level)
@@ -51,13 +40,13 @@ namespace Tests
         public void ProgressAndTheStarBarrierAreKeptAcrossRestarts()
         {
             var path = Support.NewProcess();
-            var s = Start(path, 2);
+            var s = Support.StartGame(path, 2);
             Win(s, "1");
             Assert.True(LevelManager.instance.starBarrierReached);
             Assert.Equal(OneStarNeeded, Content(s).GetChild(2).GetComponent<Text>().text);
             Host.Quit();
 
-            s = Start(path, 2);
+            s = Support.StartGame(path, 2);
             Assert.True(LevelManager.instance.starBarrierReached);
             Assert.Equal(OneStarNeeded, Content(s).GetChild(2).GetComponent<Text>().text);
             Assert.False(LevelManager.instance.GetInfo("3").unlocked);

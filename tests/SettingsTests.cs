@@ -59,11 +59,7 @@ namespace Tests
         [Fact]
         public void LanguageSwitchReachesEveryLocalizerAndTheStarHint()
         {
-            Support.NewProcess();
-            LevelManager.instance.starBarrierLevelCount = 1;
-            LevelManager.instance.starBarrierRequisite = 1;
-            var s = GameScene.Build();
-            Host.RunSeconds(3);
+            var s = Support.StartGame(barrier: 1);
             var settings = Open<SettingsPanelView>(s);
             var credits = Text(s.uiController.mainMenu, "Credits/Label");
             var hint = Text(s.uiController.GetView<LevelSelectorView>(), "Levels/Viewport/Content/StarRequisite(Clone)");

@@ -4,8 +4,10 @@ using System.IO;
 using System.Reflection;
 using Daldatix.PlayTheBall;
 using Daldatix.PlayTheBall.Localization;
+using Daldatix.PlayTheBall.UI.Views;
 using Example;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -53,13 +55,31 @@ namespace Tests
             return dataPath;
         }
 
-        // Starts the Game scene and runs it until the main menu shows.
-        public static GameScene StartGame(string dataPath = null)
+        // Starts the Game scene and runs it until the main menu shows; a star barrier, when given, falls every
+        // `barrier` levels, one star per step.
+        public static GameScene StartGame(string dataPath = null, int barrier = 0)
         {
             NewProcess(dataPath);
+            if (barrier > 0)
+            {
+                LevelManager.instance.starBarrierLevelCount = barrier;
+                LevelManager.instance.starBarrierRequisite = 1;
+            }
             var scene = GameScene.Build();
             Host.RunSeconds(3);
             return scene;
         }
+
+        // Plays the last level from the main menu.
+        public static GameScene PlayFromMenu()
+        {
+            var s = StartGame();
+            ((MainMenuView)s.uiController.mainMenu).PlayLastLevel();
+            Host.RunSeconds(3);
+            Assert.IsType<GamePanelView>(s.uiController.currentView);
+            return s;
+        }
+
+        public static string Text(Component c, string path) => c.transform.Find(path).GetComponent<Text>().text;
     }
 }

@@ -16,13 +16,13 @@ namespace Together
 
         public static void Initialize(string appId)
         {
-            if (SDKInitFinishedCallback != null) SDKInitFinishedCallback(appId);
+            SDKInitFinishedCallback?.Invoke(appId);
         }
 
         public static void PreloadAd()
         {
             _preloaded = true;
-            if (PreloadAdSuccessCallback != null) PreloadAdSuccessCallback("");
+            PreloadAdSuccessCallback?.Invoke("");
         }
 
         public static bool CouldShowAd(string sceneId)
@@ -34,8 +34,8 @@ namespace Together
         {
             shownAds.Add(sceneId);
             Action<string> reward = AdRewardSuccessCallback, close = AdCloseCallback;
-            if (reward != null) reward(sceneId);
-            if (close != null) close(sceneId);
+            reward?.Invoke(sceneId);
+            close?.Invoke(sceneId);
         }
     }
 }

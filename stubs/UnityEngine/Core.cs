@@ -12,7 +12,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float fixedDeltaTime { get; internal set; } = 0.02f;
         public static float time { get; internal set; }
         public static int frameCount { get; internal set; }
     }
@@ -22,12 +21,11 @@ namespace UnityEngine
         public static readonly List<string> logged = new List<string>();
         static void Write(string s) { logged.Add(s); Console.WriteLine(s); }
         public static void Log(object message) { Write(message?.ToString() ?? "Null"); }
-        public static void LogWarning(object message) { Write("Warning: " + message); }
         public static void LogError(object message) { Write("Error: " + message); }
         public static void LogException(Exception exception) { Write("Exception: " + exception); }
     }
 
-    public enum SystemLanguage { Chinese = 6, English = 10, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42 }
+    public enum SystemLanguage { English = 10, ChineseSimplified = 40, ChineseTraditional = 41 }
 
     public static class Application
     {
@@ -49,7 +47,7 @@ namespace UnityEngine
 
     public static class QualitySettings
     {
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) { }
+        public static void SetQualityLevel(int index) { }
     }
 
     // Kept as one JSON dictionary in <persistentDataPath>/PlayerPrefs.json.
@@ -92,9 +90,9 @@ namespace UnityEngine
         }
         internal static readonly JsonSerializerSettings settings = new JsonSerializerSettings { ContractResolver = new FieldsOnly(), NullValueHandling = NullValueHandling.Ignore };
 
-        public static string ToJson(object obj, bool prettyPrint = false)
+        public static string ToJson(object obj)
         {
-            return obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings);
+            return obj == null ? "" : JsonConvert.SerializeObject(obj, settings);
         }
         public static T FromJson<T>(string json)
         {
@@ -121,16 +119,15 @@ namespace UnityEngine
 
     public class AndroidJavaObject
     {
-        public AndroidJavaObject(string className, params object[] args) { }
-        public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) { return Default<T>(); }
+        public void Call(string methodName) { }
+        public T Call<T>(string methodName) { return Default<T>(); }
         public T GetStatic<T>(string fieldName) { return Default<T>(); }
-        static T Default<T>() { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject("") : default(T); }
+        static T Default<T>() { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject() : default(T); }
     }
 
     public class AndroidJavaClass : AndroidJavaObject
     {
-        public AndroidJavaClass(string className) : base(className) { }
+        public AndroidJavaClass(string className) { }
     }
 
     public class AndroidJavaProxy

@@ -7,28 +7,19 @@ namespace UnityEngine.EventSystems
 {
     public interface IEventSystemHandler { }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
     public interface IInitializePotentialDragHandler : IEventSystemHandler { void OnInitializePotentialDrag(PointerEventData eventData); }
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 
-    public class BaseEventData
+    public class PointerEventData
     {
-        public BaseEventData(EventSystem eventSystem) { }
-    }
-
-    public class PointerEventData : BaseEventData
-    {
-        public enum InputButton { Left, Right, Middle }
         public Vector2 position, pressPosition, delta;
-        public bool dragging, eligibleForClick, useDragThreshold;
-        public GameObject pointerPress, rawPointerPress, pointerDrag;
-        public RaycastResult pointerCurrentRaycast, pointerPressRaycast;
-        public InputButton button;
-        public int clickCount;
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public bool dragging, eligibleForClick;
+        public GameObject pointerPress, pointerDrag;
+        public RaycastResult pointerCurrentRaycast;
+        public PointerEventData(EventSystem eventSystem) { }
     }
 
     public struct RaycastResult
@@ -36,8 +27,7 @@ namespace UnityEngine.EventSystems
         public GameObject gameObject;
         public BaseRaycaster module;
         public float distance;
-        public Vector3 worldPosition, worldNormal;
-        public Vector2 screenPosition;
+        public Vector3 worldPosition;
     }
 
     public abstract class BaseRaycaster : MonoBehaviour
@@ -53,29 +43,26 @@ namespace UnityEngine.EventSystems
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
             var cam = GetComponent<Camera>();
-            if (cam == null) return;
-            foreach (var hit in Physics.RaycastAll(cam.ScreenPointToRay(eventData.position), Mathf.Infinity, cam.cullingMask & eventMask).OrderBy(h => h.distance))
-                resultAppendList.Add(new RaycastResult { gameObject = hit.collider.gameObject, module = this, distance = hit.distance,
-                    worldPosition = hit.point, worldNormal = hit.normal, screenPosition = eventData.position });
+            foreach (var hit in Physics.CastAll(cam.ScreenPointToRay(eventData.position), 0, Mathf.Infinity, eventMask))
+                resultAppendList.Add(new RaycastResult { gameObject = hit.collider.gameObject, module = this, distance = hit.distance, worldPosition = hit.point });
         }
     }
 
     public static class ExecuteEvents
     {
-        public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
-        public static readonly EventFunction<IPointerDownHandler> pointerDownHandler = (h, e) => h.OnPointerDown((PointerEventData)e);
-        public static readonly EventFunction<IPointerUpHandler> pointerUpHandler = (h, e) => h.OnPointerUp((PointerEventData)e);
-        public static readonly EventFunction<IPointerClickHandler> pointerClickHandler = (h, e) => h.OnPointerClick((PointerEventData)e);
-        public static readonly EventFunction<IInitializePotentialDragHandler> initializePotentialDrag = (h, e) => h.OnInitializePotentialDrag((PointerEventData)e);
-        public static readonly EventFunction<IBeginDragHandler> beginDragHandler = (h, e) => h.OnBeginDrag((PointerEventData)e);
-        public static readonly EventFunction<IDragHandler> dragHandler = (h, e) => h.OnDrag((PointerEventData)e);
-        public static readonly EventFunction<IEndDragHandler> endDragHandler = (h, e) => h.OnEndDrag((PointerEventData)e);
+        public delegate void EventFunction<T1>(T1 handler, PointerEventData eventData);
+        public static readonly EventFunction<IPointerDownHandler> pointerDownHandler = (h, e) => h.OnPointerDown(e);
+        public static readonly EventFunction<IPointerClickHandler> pointerClickHandler = (h, e) => h.OnPointerClick(e);
+        public static readonly EventFunction<IInitializePotentialDragHandler> initializePotentialDrag = (h, e) => h.OnInitializePotentialDrag(e);
+        public static readonly EventFunction<IBeginDragHandler> beginDragHandler = (h, e) => h.OnBeginDrag(e);
+        public static readonly EventFunction<IDragHandler> dragHandler = (h, e) => h.OnDrag(e);
+        public static readonly EventFunction<IEndDragHandler> endDragHandler = (h, e) => h.OnEndDrag(e);
 
         // Handlers on the object: components of type T, Behaviours only when enabled on an active object.
         static List<T> Handlers<T>(GameObject go) => go == null ? new List<T>() : go.GetComponents<Component>()
             .Where(c => c is T && (!(c is Behaviour b) || b.enabled && b.gameObject.activeInHierarchy)).Cast<T>().ToList();
 
-        public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
+        public static bool Execute<T>(GameObject target, PointerEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
         {
             var handlers = Handlers<T>(target);
             foreach (var h in handlers)
@@ -83,7 +70,7 @@ namespace UnityEngine.EventSystems
             return handlers.Count > 0;
         }
 
-        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
+        public static GameObject ExecuteHierarchy<T>(GameObject root, PointerEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
         {
             for (var t = root == null ? null : root.transform; t != null; t = t.parent)
                 if (Execute(t.gameObject, eventData, callbackFunction)) return t.gameObject;
@@ -100,13 +87,12 @@ namespace UnityEngine.EventSystems
 
     public class EventSystem : MonoBehaviour
     {
-        static EventSystem _current;
-        public static EventSystem current { get => _current; set => _current = value; }
+        public static EventSystem current { get; private set; }
         public int pixelDragThreshold = 10;
         PointerEventData _mouse;
 
-        void OnEnable() { if (_current == null) _current = this; }
-        void OnDisable() { if (_current == this) _current = null; }
+        void OnEnable() { if (current == null) current = this; }
+        void OnDisable() { if (current == this) current = null; }
 
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
@@ -121,7 +107,7 @@ namespace UnityEngine.EventSystems
         // The standalone input module's mouse processing for the left button.
         void Update()
         {
-            if (_current != this) return;
+            if (current != this) return;
             Vector2 pos = Input.mousePosition;
             var e = _mouse ?? (_mouse = new PointerEventData(this) { position = pos });
             e.delta = pos - e.position;
@@ -140,13 +126,9 @@ namespace UnityEngine.EventSystems
             e.eligibleForClick = true;
             e.delta = Vector2.zero;
             e.dragging = false;
-            e.useDragThreshold = true;
             e.pressPosition = e.position;
-            e.pointerPressRaycast = e.pointerCurrentRaycast;
             e.pointerPress = ExecuteEvents.ExecuteHierarchy(over, e, ExecuteEvents.pointerDownHandler)
                 ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);
-            e.rawPointerPress = over;
-            e.clickCount = 1;
             e.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(over);
             if (e.pointerDrag != null) ExecuteEvents.Execute(e.pointerDrag, e, ExecuteEvents.initializePotentialDrag);
         }
@@ -154,7 +136,7 @@ namespace UnityEngine.EventSystems
         internal static void Drag(PointerEventData e, int threshold)
         {
             if (e.delta.sqrMagnitude == 0 || e.pointerDrag == null) return;
-            if (!e.dragging && (!e.useDragThreshold || (e.pressPosition - e.position).sqrMagnitude >= threshold * threshold))
+            if (!e.dragging && (e.pressPosition - e.position).sqrMagnitude >= threshold * threshold)
             {
                 ExecuteEvents.Execute(e.pointerDrag, e, ExecuteEvents.beginDragHandler);
                 e.dragging = true;
@@ -162,20 +144,18 @@ namespace UnityEngine.EventSystems
             if (!e.dragging) return;
             if (e.pointerPress != e.pointerDrag)
             {
-                ExecuteEvents.Execute(e.pointerPress, e, ExecuteEvents.pointerUpHandler);
                 e.eligibleForClick = false;
-                e.pointerPress = e.rawPointerPress = null;
+                e.pointerPress = null;
             }
             ExecuteEvents.Execute(e.pointerDrag, e, ExecuteEvents.dragHandler);
         }
 
         internal static void Release(PointerEventData e, GameObject over)
         {
-            ExecuteEvents.Execute(e.pointerPress, e, ExecuteEvents.pointerUpHandler);
             if (e.eligibleForClick && e.pointerPress != null && e.pointerPress == ExecuteEvents.GetEventHandler<IPointerClickHandler>(over))
                 ExecuteEvents.Execute(e.pointerPress, e, ExecuteEvents.pointerClickHandler);
             e.eligibleForClick = false;
-            e.pointerPress = e.rawPointerPress = null;
+            e.pointerPress = null;
             if (e.pointerDrag != null && e.dragging) ExecuteEvents.Execute(e.pointerDrag, e, ExecuteEvents.endDragHandler);
             e.dragging = false;
             e.pointerDrag = null;

@@ -14,7 +14,7 @@ namespace UnityEngine
         internal static readonly List<Component> components = new List<Component>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Invocation> invokes = new List<Invocation>();
-        static readonly List<KeyValuePair<Object, float>> _pendingDestroys = new List<KeyValuePair<Object, float>>();
+        static readonly List<Object> _pendingDestroys = new List<Object>();
         internal static bool loadingTemplate;
 
         public static float frameDeltaTime = 1 / 60f;
@@ -44,18 +44,18 @@ namespace UnityEngine
         static void Frame()
         {
             Time.frameCount++;
-            Time.deltaTime = Time.fixedDeltaTime = frameDeltaTime;
+            Time.deltaTime = frameDeltaTime;
             Time.time += frameDeltaTime;
             Starts();
             Pass("FixedUpdate");
-            if (Physics.autoSimulation) Physics.Step(Time.fixedDeltaTime);
+            if (Physics.autoSimulation) Physics.Step(frameDeltaTime);
             Starts();
             Pass("Update");
             foreach (var i in invokes.ToArray())
             {
                 if (i.time > Time.time + 1e-4f || !invokes.Contains(i)) continue;
                 if (i.owner._destroyed) { invokes.Remove(i); continue; }
-                if (i.repeat < 0) invokes.Remove(i); else i.time += Math.Max(i.repeat, 1e-4f);
+                i.time += Math.Max(i.repeat, 1e-4f);
                 Send(i.owner, i.method);
             }
             foreach (var c in coroutines.ToArray())
@@ -67,8 +67,7 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.done);
             Pass("LateUpdate");
             foreach (var a in Live<Animator>()) a.Deliver();
-            foreach (var d in _pendingDestroys.ToArray())
-                if (d.Value <= Time.time + 1e-4f) { _pendingDestroys.Remove(d); DestroyNow(d.Key); }
+            foreach (var d in _pendingDestroys.ToArray()) { _pendingDestroys.Remove(d); DestroyNow(d); }
             Input.EndFrame();
         }
 
@@ -183,9 +182,9 @@ namespace UnityEngine
         }
 
         // Destroy
-        internal static void DestroyLater(Object obj, float t)
+        internal static void DestroyLater(Object obj)
         {
-            if ((object)obj != null && !obj._destroyed) _pendingDestroys.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
+            if ((object)obj != null && !obj._destroyed) _pendingDestroys.Add(obj);
         }
 
         internal static void DestroyNow(Object obj)
@@ -224,20 +223,13 @@ namespace UnityEngine
             objects.Remove(go);
         }
 
-        // Instantiate: each component made anew, serialized fields deep-copied, references into the copy remapped.
-        internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3? position, Quaternion? rotation)
+        // Instantiate (of a GameObject or a component): each component made anew, serialized fields deep-copied, references into the copy remapped.
+        internal static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
-            if (original is Component comp) return Clone(comp.gameObject, parent, worldStays, position, rotation) is GameObject g ? g._components[comp.gameObject._components.IndexOf(comp)] : null;
+            if (original is Component comp) return Clone(comp.gameObject, parent, position, rotation) is GameObject g ? g._components[comp.gameObject._components.IndexOf(comp)] : null;
             var map = new Dictionary<Object, Object>();
-            if (!(original is GameObject src))
-            {
-                var o = (Object)Activator.CreateInstance(original.GetType(), true);
-                map[original] = o;
-                CopyFields(original, o, map);
-                o.name = original.name + "(Clone)";
-                return o;
-            }
+            var src = (GameObject)original;
             var saved = loadingTemplate;
             loadingTemplate = false;
             var clone = CloneTree(src, map);
@@ -246,7 +238,7 @@ namespace UnityEngine
             var t = clone.transform;
             clone.name = src.name + "(Clone)";
             if (parent != null) { t._parent = parent; parent._children.Add(t); }
-            if (parent == null || worldStays) { t.position = src.transform.position; t.rotation = src.transform.rotation; }
+            else { t.position = src.transform.position; t.rotation = src.transform.rotation; }
             if (position.HasValue) { t.position = position.Value; t.rotation = rotation.Value; }
             foreach (var o in map.Values)
             {

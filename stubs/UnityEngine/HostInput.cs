@@ -32,6 +32,6 @@ namespace UnityEngine
         }
 
         static PointerEventData Pointer(GameObject target, Vector2 position) => new PointerEventData(EventSystem.current)
-        { position = position, pointerCurrentRaycast = new RaycastResult { gameObject = target, screenPosition = position } };
+        { position = position, pointerCurrentRaycast = new RaycastResult { gameObject = target } };
     }
 }

@@ -3,25 +3,23 @@ namespace UnityEngine
 {
     public static class Input
     {
-        static bool _held, _down, _up;
+        static bool _down, _up;
 
         public static Vector3 mousePosition { get; private set; }
-        public static bool GetMouseButton(int button) => button == 0 && _held;
-        public static bool GetMouseButtonDown(int button) => button == 0 && _down;
-        public static bool GetMouseButtonUp(int button) => button == 0 && _up;
+        public static bool GetMouseButtonDown(int button) => _down;
+        public static bool GetMouseButtonUp(int button) => _up;
 
         internal static void Set(Vector2 position, bool? held)
         {
             mousePosition = position;
             if (held == null) return;
             if (held.Value) _down = true; else _up = true;
-            _held = held.Value;
         }
 
         // Called by the frame loop at the end of each frame.
         internal static void EndFrame() { _down = _up = false; }
 
         // Called by Host.Reset.
-        internal static void Reset() { _held = _down = _up = false; mousePosition = Vector3.zero; }
+        internal static void Reset() { _down = _up = false; mousePosition = Vector3.zero; }
     }
 }

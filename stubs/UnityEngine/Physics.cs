@@ -5,8 +5,8 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+    public enum ForceMode { Impulse = 1 }
+    public enum QueryTriggerInteraction { Collide = 2 }
 
     public class Rigidbody : Component
     {
@@ -20,25 +20,17 @@ namespace UnityEngine
             set { m_IsKinematic = value; if (value) velocity = Vector3.zero; }
         }
         public bool IsSleeping() { return 0.5f * velocity.sqrMagnitude < sleepThreshold; }
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            if (m_IsKinematic) return;
-            var dt = Time.fixedDeltaTime;
-            velocity += mode == ForceMode.Impulse ? force / mass : mode == ForceMode.VelocityChange ? force
-                : mode == ForceMode.Force ? force / mass * dt : force * dt;
-        }
+        public void AddForce(Vector3 force, ForceMode mode) { if (!m_IsKinematic) velocity += force / mass; }
     }
 
     public abstract class Collider : Component
     {
-        [SerializeField] bool m_Enabled = true;
         public bool isTrigger;
-        public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
         public Rigidbody attachedRigidbody { get { for (var t = transform; t != null; t = t._parent) { var r = t.gameObject.GetComponent<Rigidbody>(); if (r != null) return r; } return null; } }
         public abstract Bounds bounds { get; }
         internal virtual bool IsSphere(out Vector3 c, out float r) { c = default(Vector3); r = 0; return false; }
         internal virtual bool Empty => false;
-        internal bool Live => !_destroyed && m_Enabled && gameObject._inScene && gameObject.activeInHierarchy && !Empty;
+        internal bool Live => !_destroyed && gameObject._inScene && gameObject.activeInHierarchy && !Empty;
 
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Physics.Cast(this, ray, 0, maxDistance, out hitInfo); }
     }
@@ -82,7 +74,6 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
         public Rigidbody rigidbody => collider.attachedRigidbody;
         public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider.gameObject;
-        public Transform transform => rigidbody != null ? rigidbody.transform : collider.transform;
         public ContactPoint[] contacts => _contacts;
     }
 
@@ -91,13 +82,10 @@ namespace UnityEngine
         public Vector3 point, normal;
         public float distance;
         public Collider collider { get; internal set; }
-        public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = -5;
         public static bool autoSimulation = true;
         static HashSet<long> _pairs = new HashSet<long>();
 
@@ -231,22 +219,18 @@ namespace UnityEngine
             return true;
         }
 
-        static RaycastHit[] CastAll(Ray ray, float radius, float maxDistance, int layerMask, QueryTriggerInteraction q)
+        // Triggers are hit too.
+        internal static RaycastHit[] CastAll(Ray ray, float radius, float maxDistance, int layerMask)
         {
-            var triggers = q != QueryTriggerInteraction.Ignore;
             var hits = new List<RaycastHit>();
             foreach (var c in LiveColliders())
-                if ((layerMask & 1 << c.gameObject.layer) != 0 && (triggers || !c.isTrigger) && Cast(c, ray, radius, maxDistance, out var h)) hits.Add(h);
+                if ((layerMask & 1 << c.gameObject.layer) != 0 && Cast(c, ray, radius, maxDistance, out var h)) hits.Add(h);
             return hits.OrderBy(h => h.distance).ToArray();
         }
 
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
-            return CastAll(ray, 0, maxDistance, layerMask, queryTriggerInteraction);
-        }
-        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            var all = CastAll(new Ray(origin, direction), radius, maxDistance, layerMask, queryTriggerInteraction);
+            var all = CastAll(new Ray(origin, direction), radius, maxDistance, layerMask);
             hitInfo = all.FirstOrDefault();
             return all.Length > 0;
         }

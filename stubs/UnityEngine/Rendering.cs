@@ -6,12 +6,10 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5;
         public float nearClipPlane = 0.3f, farClipPlane = 1000;
-        public int cullingMask = -1;
 
-        public static Camera main => allCameras.FirstOrDefault(c => c.CompareTag("MainCamera"));
+        public static Camera main => allCameras.FirstOrDefault(c => c.tag == "MainCamera");
         public static Camera[] allCameras => Host.Live<Camera>().Where(c => c.isActiveAndEnabled).ToArray();
         public float aspect => (float)Screen.width / Screen.height;
 
@@ -34,7 +32,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         [SerializeField] Material[] m_Materials = new Material[0];
-        public bool enabled = true;
         public Material sharedMaterial
         {
             get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
@@ -101,19 +98,16 @@ namespace UnityEngine
         }
     }
 
-    // Records what it is asked; the controller asset names the message each animation sends when it ends.
+    // Records the triggers set; the controller asset names the message each animation sends when it ends.
     public class Animator : Behaviour
     {
         public RuntimeAnimatorController controller;
         public readonly List<string> triggers = new List<string>();
-        public readonly List<string> played = new List<string>();
-        readonly Dictionary<string, object> _params = new Dictionary<string, object>();
         readonly List<KeyValuePair<string, int>> _pending = new List<KeyValuePair<string, int>>();
 
-        public void SetTrigger(string name) { triggers.Add(name); _params[name] = true; Schedule(name); }
-        public void SetBool(string name, bool value) { _params[name] = value; }
-        public bool GetBool(string name) { return _params.TryGetValue(name, out var v) && v is bool b && b; }
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { played.Add(stateName); Schedule(stateName); }
+        public void SetTrigger(string name) { triggers.Add(name); Schedule(name); }
+        public void SetBool(string name, bool value) { }
+        public void Play(string stateName, int layer, float normalizedTime) { Schedule(stateName); }
 
         void Schedule(string key)
         {

@@ -34,12 +34,10 @@ namespace UnityEngine
         public Vector3 up => rotation * Vector3.up;
 
         public Transform parent { get { return _parent; } set { SetParent(value, true); } }
-        public Transform root => _parent == null ? this : _parent.root;
         public int childCount => _children.Count;
         public Transform GetChild(int index) { return _children[index]; }
         public IEnumerator GetEnumerator() { return _children.ToArray().GetEnumerator(); }
 
-        public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == _parent) return;
@@ -90,9 +88,8 @@ namespace UnityEngine
             return true;
         }
 
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) { Rotate(Quaternion.Euler(eulers), relativeTo); }
-        public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) { Rotate(new Vector3(x, y, z), relativeTo); }
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) { Rotate(Quaternion.AngleAxis(angle, axis), relativeTo); }
+        public void Rotate(float x, float y, float z) { Rotate(Quaternion.Euler(x, y, z), Space.Self); }
+        public void Rotate(Vector3 axis, float angle, Space relativeTo) { Rotate(Quaternion.AngleAxis(angle, axis), relativeTo); }
         void Rotate(Quaternion q, Space relativeTo)
         {
             if (relativeTo == Space.Self) _lr = _lr * q; else rotation = q * rotation;

@@ -6,24 +6,14 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public abstract class Graphic : MonoBehaviour
-    {
-        public Color color = Color.white;
-    }
-
-    public abstract class MaskableGraphic : Graphic { }
-
-    public class Text : MaskableGraphic
+    public class Text : MonoBehaviour
     {
         public string text = "";
         public Font font;
         public int fontSize = 14;
     }
 
-    public class Image : MaskableGraphic
-    {
-        public Sprite sprite;
-    }
+    public class Image : MonoBehaviour { }
 
     public class GraphicRaycaster : BaseRaycaster
     {
@@ -54,7 +44,7 @@ namespace UnityEngine.UI
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (eventData.button == PointerEventData.InputButton.Left && IsInteractable()) onClick.Invoke();
+            if (IsInteractable()) onClick.Invoke();
         }
     }
 
@@ -65,7 +55,7 @@ namespace UnityEngine.UI
 
         public ToggleGroup group;
 
-        // In an active group: turning on turns the others off first; the last one on stays on unless the group allows none.
+        // In an active group: turning on turns the others off first; the last one on stays on.
         public bool isOn
         {
             get => m_IsOn;
@@ -77,7 +67,7 @@ namespace UnityEngine.UI
                 {
                     var others = FindObjectsOfType<Toggle>().Where(t => t.group == group && t != this && t.isActiveAndEnabled).ToList();
                     if (value) foreach (var t in others) t.isOn = false;
-                    else if (!group.allowSwitchOff && !others.Any(t => t.isOn)) m_IsOn = true;
+                    else if (!others.Any(t => t.isOn)) m_IsOn = true;
                 }
                 onValueChanged.Invoke(m_IsOn);
             }
@@ -85,14 +75,11 @@ namespace UnityEngine.UI
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            if (eventData.button == PointerEventData.InputButton.Left && IsInteractable()) isOn = !isOn;
+            if (IsInteractable()) isOn = !isOn;
         }
     }
 
-    public class ToggleGroup : MonoBehaviour
-    {
-        public bool allowSwitchOff;
-    }
+    public class ToggleGroup : MonoBehaviour { }
 
     public class Slider : Selectable
     {
@@ -109,7 +96,7 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+        public enum ContentType { Standard, DecimalNumber }
         public ContentType contentType;
         public int characterLimit;
         [SerializeField] string m_Text = "";
@@ -128,6 +115,6 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1;
-        public bool interactable = true, blocksRaycasts = true;
+        public bool interactable = true;
     }
 }

@@ -8,7 +8,7 @@ namespace Daldatix.PlayTheBall.UI.Widgets {
     /// <summary>
     /// 过关通知：上划进入下一关，下划重玩本关。
     /// </summary>
-    public class GameSucceededNotification : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler {
+    public class GameSucceededNotification : MonoBehaviour, IDragHandler, IEndDragHandler {
         public UnityEvent onNextLevel;
         public UnityEvent onRestartLevel;
 
@@ -25,9 +25,6 @@ namespace Daldatix.PlayTheBall.UI.Widgets {
             newStarsText.GetComponent<Text>().text = "+" + newStars;
             transform.Find("Credits").GetComponent<Text>().text = credits.ToString();
             transform.Find("SwipeHint").gameObject.SetActive(showSwipeHint);
-        }
-
-        public void OnBeginDrag(PointerEventData eventData) {
         }
 
         public void OnDrag(PointerEventData eventData) {
