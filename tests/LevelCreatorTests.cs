@@ -242,6 +242,22 @@ namespace Tests
         }
 
         [Fact]
+        public void TheFirstPlayEndsAsLostAndRestartsWhenTheBallLeavesTheView()
+        {
+            Open("Levels/GameLevels/1");
+            var g = s.gameController;
+            Press("Edit/MapOptions/Play");
+            Host.RunSeconds(2);
+            var played = g.map.root;
+            var lost = false;
+            g.onGameEnd.AddListener(r => lost = !r.success);
+            Pointer.Shoot(Vector3.left);
+            Host.RunSeconds(4);
+            Assert.True(lost && g.playing && played == null);
+            Near(g.map.birthPoint.transform.position + new Vector3(0, 0.5f, 0), g.birthPointSphere.transform.position);
+        }
+
+        [Fact]
         public void PlayRestartsAfterEachEndRecordsThePathAndStopReturnsToTheMap()
         {
             Open("Levels/GameLevels/1");

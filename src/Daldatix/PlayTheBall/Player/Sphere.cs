@@ -24,7 +24,7 @@ namespace Daldatix.PlayTheBall.Player
             {
                 var gc = GameController.instance;
 
-                gc.onGameStart.AddListener(() =>
+                UnityAction updateCameraPlanes = () =>
                 {
                     var levelName = gc.levelName;
 
@@ -40,7 +40,11 @@ namespace Daldatix.PlayTheBall.Player
                         gc.StopCoroutine(_updateCameraPlanesCoroutine);
 
                     _updateCameraPlanesCoroutine = gc.StartCoroutine(UpdateCameraPlanes());
-                });
+                };
+                gc.onGameStart.AddListener(updateCameraPlanes);
+                // The first ball may wake inside the onGameStart of a game that is already starting.
+                if (gc.playing)
+                    updateCameraPlanes();
 
                 _initialized = true;
             }
