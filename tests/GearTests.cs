@@ -66,7 +66,10 @@ namespace Tests
             var at = default((int, float));
             s.gameController.onDestinationReached.AddListener(d => at = (s.effectManager.effectCount, Mathf.Round(ball.velocity.z)));
 
-            Pointer.Shoot(Vector3.forward);
+            // The preview runs at the ball's centre across the accelerator and ends at the directional one.
+            Pointer.Aim(Vector3.forward);
+            Assert.Equal(new[] { new Vector3(0, 0.5f, -9), new Vector3(0, 0.5f, -5), new Vector3(0, 0.5f, -3) }, Track());
+            Pointer.Release();
             Host.RunSeconds(1);
 
             Assert.True(end.Value.success);
@@ -86,7 +89,7 @@ namespace Tests
             var portals = map.root.GetComponentsInChildren<Portal>();
 
             Pointer.Aim(Vector3.forward);
-            Assert.Equal(new[] { new Vector3(0, 1, -6), new Vector3(0, 1, -3), new Vector3(0, 0.5f, -2), new Vector3(4, 0.5f, -2), new Vector3(-3.9f, 0.5f, 4), new Vector3(-2, 0.5f, 4) },
+            Assert.Equal(new[] { new Vector3(0, 0.5f, -6), new Vector3(0, 0.5f, -3), new Vector3(0, 0.5f, -2), new Vector3(4, 0.5f, -2), new Vector3(-3.9f, 0.5f, 4), new Vector3(-2, 0.5f, 4) },
                 Track());
             Pointer.Release();
             Host.RunSeconds(2);
@@ -156,7 +159,7 @@ namespace Tests
             var ball = s.gameController.birthPointSphere;
 
             Pointer.Aim(Vector3.forward);
-            Assert.Equal(new Vector3(0, 1, -1), Track().Last());
+            Assert.Equal(new Vector3(0, 0.5f, -1), Track().Last());
             Pointer.Release();
             Host.RunSeconds(2);
             Assert.True(s.gameController.playing);
