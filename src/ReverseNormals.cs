@@ -5,6 +5,7 @@
 using UnityEngine;
 
 [RequireComponent(typeof(MeshFilter))]
+[RequireComponent(typeof(MeshCollider))]
 public class ReverseNormals : MonoBehaviour {
     void Start()
     {

@@ -254,6 +254,12 @@ namespace Tests
             ads.ShowHintRewardAd("1", r => later = r);
             Assert.True(later);
             Assert.True(LevelManager.instance.GetInfo("1").tipPathPurchased);
+
+            TGSDK.offline = true;
+            ads.ShowCrystalRewardAd(r => later = r);
+            Assert.False(later);
+            Assert.Null(ads.currentSceneId);
+            Assert.Same(ui.mainMenu, ui.currentView);
         }
     }
 }

@@ -268,5 +268,19 @@ namespace Tests
             Assert.Equal(0, s.gameAudios.portal_Enter.playCount + s.gameAudios.domino_Collide.playCount);
             Assert.Equal(new Vector3(0, 0.5f, 5), R(portalled.transform.position));
         }
+
+        [Fact]
+        public void AReplayedMapNeedsEveryDestinationAgain()
+        {
+            Play(G(0, 0, -8), G(1, -6, 0), G(1, 6, 0));
+            s.gameController.AbortGame();
+            s.gameController.StartGame();
+            Ball(-6, -3, new Vector3(0, 0, 8));
+            Host.RunSeconds(0.5f);
+            Assert.True(s.gameController.playing);
+            Ball(6, -3, new Vector3(0, 0, 8));
+            Host.RunSeconds(0.5f);
+            Assert.True(end.Value.success);
+        }
     }
 }

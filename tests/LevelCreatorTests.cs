@@ -136,6 +136,11 @@ namespace Tests
             Assert.Equal(2, ((TranslateGizmo)c.activeGizmo).gridSize);
             Pointer.Drag(new Vector3(2.3f, 0.5f, 4.4f), new Vector3(3.5f, 0.5f, 1.2f));
             Near(new Vector3(4, 0, 2), dest.transform.position);
+            Pointer.Press(new Vector3(4, 0.5f, 2));
+            Host.MouseMove(new Vector2(1e5f, 0));
+            Host.RunFrames(1);
+            Pointer.Release();
+            Near(new Vector3(4, 0, 2), dest.transform.position);
 
             Host.Click(Ui("Gizmos/Rotate").gameObject);
             var angle = Ui<InputField>("Gizmos/RotatePanel/RotationValue");
@@ -302,6 +307,21 @@ namespace Tests
             Assert.True(!g.playing && g.map == null && c.mapRoot.gameObject.activeSelf && !Physics.autoSimulation);
             Assert.Equal(-1, (int)s.mainCamera.GetComponent<PhysicsRaycaster>().eventMask);
             Assert.Equal(before, Gears());
+        }
+
+        [Fact]
+        public void StopDuringTheWinPauseLeavesTheEditorAlone()
+        {
+            Open("Levels/GameLevels/1");
+            var g = s.gameController;
+            Press("Edit/MapOptions/Play");
+            Host.RunSeconds(2);
+            Pointer.Shoot(Vector3.forward);
+            Host.RunSeconds(1);
+            Press("Play/Stop");
+            Host.RunSeconds(3);
+            Assert.True(c.mode == LevelCreatorMode.Edit && !g.playing && g.map == null);
+            Assert.DoesNotContain(Debug.logged, l => l.StartsWith("Exception"));
         }
 
         [Fact]

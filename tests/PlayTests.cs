@@ -97,8 +97,11 @@ namespace Tests
         {
             var s = Support.PlayFromMenu();
             var root = s.gameController.map.root;
+            var destroyed = false;
+            s.gameController.birthPointSphere.GetComponent<Sphere>().onDestroyed.AddListener(() => destroyed = true);
             Pointer.Shoot(Vector3.left);
             Host.RunSeconds(3);
+            Assert.True(destroyed);
             Assert.Equal(1, s.gameAudios.level_Failed.playCount);
             Assert.True(root == null);
             Assert.True(s.gameController.playing);

@@ -64,6 +64,7 @@ namespace Tests
             var credits = Text(s.uiController.mainMenu, "Credits/Label");
             var hint = Text(s.uiController.GetView<LevelSelectorView>(), "Levels/Viewport/Content/StarRequisite(Clone)");
             Assert.Equal("CREDITS", credits.text);
+            Assert.Equal("OBA", LanguageManager.instance.GetText("skin-name/Oba"));
             Assert.Equal(24, credits.fontSize);
             Assert.Equal("<size=13>1</size>\nMore\nStar\nNeeded", hint.text);
             var languages = settings.transform.Find("LanguageView").GetComponent<LanguageView>();

@@ -83,7 +83,7 @@ namespace Tests
         public void ReverseNormalsTurnsTheMeshInsideOutForItsCollider()
         {
             Support.NewProcess();
-            var go = new GameObject("Dome", typeof(MeshCollider), typeof(ReverseNormals));
+            var go = new GameObject("Dome", typeof(ReverseNormals));
             var mesh = new Mesh { vertices = new Vector3[4], normals = new[] { Vector3.up, Vector3.right, Vector3.forward, Vector3.up }, subMeshCount = 2 };
             mesh.SetTriangles(new[] { 0, 1, 2, 2, 3, 0 }, 0);
             mesh.SetTriangles(new[] { 1, 2, 3 }, 1);

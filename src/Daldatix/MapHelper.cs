@@ -1,8 +1,8 @@
 /*
  * When its object wakes, reads Easy.txt, Medium.txt and Hard.txt from the working directory, each
  * a space-separated list of level names. It then copies each OldLevels/<name>.txt into Levels/ as
- * a numbered file, counting up from 13 in that order. A name seen twice is logged as an error but
- * still copied under a new number.
+ * a numbered file, counting up from 13 in that order and replacing an earlier run's file. A name
+ * seen twice is logged as an error but still copied under a new number.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -37,7 +37,7 @@ namespace Daldatix
                 }
                 set.Add(filename);
 
-                File.Copy("OldLevels/" + filename, "Levels/" + number + ".txt");
+                File.Copy("OldLevels/" + filename, "Levels/" + number + ".txt", true);
 
                 number++;
             }

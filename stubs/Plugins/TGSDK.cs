@@ -11,6 +11,8 @@ namespace Together
         // Scene ids of the adverts shown, for tests.
         public static readonly List<string> shownAds = new List<string>();
         static bool _preloaded;
+        // A lost connection, for tests: a show then fails.
+        public static bool offline;
 
         public static void SetDebugModel(bool debug) { }
 
@@ -32,6 +34,11 @@ namespace Together
 
         public static void ShowAd(string sceneId)
         {
+            if (offline)
+            {
+                AdShowFailedCallback?.Invoke(sceneId);
+                return;
+            }
             shownAds.Add(sceneId);
             Action<string> reward = AdRewardSuccessCallback, close = AdCloseCallback;
             reward?.Invoke(sceneId);

@@ -131,6 +131,11 @@ namespace Daldatix.PlayTheBall
             quitting = true;
         }
 
+        private void OnDestroy()
+        {
+            Application.quitting -= Application_quitting;
+        }
+
         private void LateUpdate()
         {
             if (!playing)
@@ -287,6 +292,8 @@ namespace Daldatix.PlayTheBall
         {
             if (map == null)
                 throw new Exception("No map has been loaded.");
+            foreach (Destination destination in map.destinations)
+                _remainingDestinations.Add(destination);
             playing = true;
             onGameStart.Invoke();
         }

@@ -3,8 +3,8 @@
  * completion callback for it. Initialize registers the SDK event handlers; when initialization
  * finishes, preloading starts, and the initialized and preloaded flags are set along the way. Each
  * show call first claims currentSceneId through TrySetSceneId, which serves as the lock, then
- * installs a one-shot close or reward handler and asks the SDK to show the scene. That handler
- * releases the lock and detaches itself.
+ * installs a one-shot close or reward handler and asks the SDK to show the scene. That handler,
+ * which a failure to show also runs, releases the lock and detaches itself.
  */
 using UnityEngine;
 using System;
@@ -28,6 +28,11 @@ namespace Daldatix.PlayTheBall.Advertisement
             };
             Together.TGSDK.AdShowFailedCallback = (msg) => {
                 Debug.LogError("Failed to show ad: " + msg);
+                // The advert that holds the lock ends as closed or as not rewarded.
+                var pending = TGSDK.AdCloseCallback ?? TGSDK.AdRewardFailedCallback;
+                if (pending != null) {
+                    pending(msg);
+                }
             };
             Together.TGSDK.PreloadAdSuccessCallback = (msg) => {
                 preloaded = true;
@@ -85,6 +90,7 @@ namespace Daldatix.PlayTheBall.Advertisement
                 }
                 this.currentSceneId = null;
                 TGSDK.AdRewardSuccessCallback = null;
+                TGSDK.AdRewardFailedCallback = null;
             };
             Action<string> onfail = (str) => {
                 if (onClosed != null) {
@@ -92,6 +98,7 @@ namespace Daldatix.PlayTheBall.Advertisement
                 }
                 this.currentSceneId = null;
                 TGSDK.AdRewardSuccessCallback = null;
+                TGSDK.AdRewardFailedCallback = null;
             };
             TGSDK.AdRewardSuccessCallback = onsuccess;
             TGSDK.AdRewardFailedCallback = onfail;

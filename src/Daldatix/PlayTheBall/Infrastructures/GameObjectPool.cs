@@ -133,8 +133,8 @@ namespace Daldatix.PlayTheBall.Infrastructures
             _disposed = true;
 
             // Unity's null check is false for a destroyed transform, so a holder destroyed
-            // elsewhere is skipped.
-            if (_gameObjects)
+            // elsewhere is skipped. The finalizer's thread can't call Unity, so only Dispose does.
+            if (disposing && _gameObjects)
             {
                 GameObject.Destroy(_gameObjects.gameObject);
                 _gameObjects = null;

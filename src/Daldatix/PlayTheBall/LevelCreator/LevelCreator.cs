@@ -60,6 +60,7 @@ namespace Daldatix.PlayTheBall.LevelCreator
         private GameObject _selectedGear;
         private BaseGizmo _activeGizmo;
         private int _originalMask;
+        private Coroutine _restartGameCoroutine;
 
         public int placingGearId { get; private set; } = -1;
 
@@ -361,6 +362,8 @@ namespace Daldatix.PlayTheBall.LevelCreator
         private void ClearPlayMode(LevelCreatorMode mode)
         {
             onModeChanged.RemoveListener(ClearPlayMode);
+            if (_restartGameCoroutine != null)
+                StopCoroutine(_restartGameCoroutine);
 
             var raycaster = Camera.main.GetComponent<PhysicsRaycaster>();
             raycaster.eventMask = _originalMask;
@@ -380,7 +383,7 @@ namespace Daldatix.PlayTheBall.LevelCreator
             if(mode != LevelCreatorMode.Play
                 || GameController.instance.quitting) return;
 
-            StartCoroutine(DoRestartGame(result.success));
+            _restartGameCoroutine = StartCoroutine(DoRestartGame(result.success));
         }
 
         private IEnumerator DoRestartGame(bool succeeded)

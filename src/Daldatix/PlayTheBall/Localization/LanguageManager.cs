@@ -124,6 +124,7 @@ namespace Daldatix.PlayTheBall.Localization
                         { "skin-name/Default", "DEFAULT" },
                         { "skin-name/Football", "FOOTBALL" },
                         { "skin-name/LvBu", "LVBU" },
+                        { "skin-name/Oba", "OBA" },
                         { "skin-name/Ninja", "NINJA" },
                         { "skin-name/Panda", "PANDA" },
                         { "skin-name/Robot", "ROBOT" },

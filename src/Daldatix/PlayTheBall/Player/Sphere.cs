@@ -70,7 +70,7 @@ namespace Daldatix.PlayTheBall.Player
                 return;
 
             if (_cameraPlanes != null && !GeometryUtility.TestPlanesAABB(_cameraPlanes, _collider.bounds))
-                Destroy(gameObject);
+                DestroySelf();
         }
 
         public void DestroySelf()

@@ -78,7 +78,9 @@ namespace Daldatix.PlayTheBall.LevelCreator.Gizmos
 
         private Vector3 GetGroundPosition(Vector2 screenPos)
         {
-            _groundCollider.Raycast(Camera.main.ScreenPointToRay(screenPos), out var hit, 100);
+            // A ray that misses the ground keeps the target where it is.
+            if (!_groundCollider.Raycast(Camera.main.ScreenPointToRay(screenPos), out var hit, 100))
+                return target.transform.position - _dragOffset;
             return hit.point;
         }
 
