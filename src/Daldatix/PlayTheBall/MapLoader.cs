@@ -28,8 +28,8 @@ namespace Daldatix.PlayTheBall
         /// </summary>
         public Map LoadFrom(string path, Action<GearData, GameObject> handler = null)
         {
-            var field = Resources.Load<TextAsset>(path);
-            return Load(field.text, handler);
+            var asset = Resources.Load<TextAsset>(path);
+            return Load(asset.text, handler);
         }
         
         public Map Load(string content, Action<GearData, GameObject> handler = null)

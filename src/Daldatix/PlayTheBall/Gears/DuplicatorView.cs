@@ -16,9 +16,9 @@ namespace Daldatix.PlayTheBall.Gears
         public void OnGearLoaded()
         {
             _animator = GetComponent<Animator>();
-            Duplicator dupd = GetComponentInParent<Duplicator>();
-            dupd.onCollide.AddListener(OnCollide);
-            dupd.onDuplicate.AddListener(OnDuplicate);
+            Duplicator duplicator = GetComponentInParent<Duplicator>();
+            duplicator.onCollide.AddListener(OnCollide);
+            duplicator.onDuplicate.AddListener(OnDuplicate);
         }
 
         void OnCollide(Collision collision)

@@ -15,7 +15,7 @@ namespace Daldatix.PlayTheBall.Player
         private Launcher _launcher;
         private GameObject _ground;
         private GameObject _touchedGObj;
-        private Vector3 _initialHitPoint;
+        private Vector3 _initialMousePosition;
         private LayerMask _uiMask;
 
         private void Awake()
@@ -53,7 +53,7 @@ namespace Daldatix.PlayTheBall.Player
                         return;
 
                     _touchedGObj = hit.gameObject;
-                    _initialHitPoint = Input.mousePosition;
+                    _initialMousePosition = Input.mousePosition;
 
                     if (_touchedGObj == _ground)
                     {
@@ -82,7 +82,7 @@ namespace Daldatix.PlayTheBall.Player
                         return;
 
                     if (_touchedGObj != _ground)
-                        if (Vector3.Distance(Input.mousePosition, _initialHitPoint) > EventSystem.current.pixelDragThreshold)
+                        if (Vector3.Distance(Input.mousePosition, _initialMousePosition) > EventSystem.current.pixelDragThreshold)
                         {
                             _touchedGObj = _ground;
                             _launcher.AwakeLauncher();

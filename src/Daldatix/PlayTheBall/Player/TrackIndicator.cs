@@ -58,9 +58,9 @@ namespace Daldatix.PlayTheBall.Player
                     distance -= hit.distance;
                     _points.Add(position);
 
-                    IRedirectingGear ige = hit.collider.GetComponent<IRedirectingGear>();
+                    IRedirectingGear redirectingGear = hit.collider.GetComponent<IRedirectingGear>();
 
-                    if (ige is null)
+                    if (redirectingGear is null)
                     {
                         if (hit.collider.tag == "Player" || hit.collider.isTrigger)
                             position += forward * 0.1f;
@@ -69,7 +69,7 @@ namespace Daldatix.PlayTheBall.Player
                     }
                     else
                     {
-                        var result = ige.Redirect(position, forward);
+                        var result = redirectingGear.Redirect(position, forward);
 
                         if (result is null)
                         {

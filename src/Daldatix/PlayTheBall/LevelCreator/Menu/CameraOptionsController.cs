@@ -9,29 +9,29 @@ namespace Daldatix.PlayTheBall.LevelCreator.Menu
 
         private void Start()
         {
-            var cameraController = LevelCreator.instance;
+            var levelCreator = LevelCreator.instance;
 
             var viewAngleBtn = transform.Find("ViewAngle");
             var viewAngleBtnText = viewAngleBtn.Find("Text").GetComponent<Text>();
             viewAngleBtn.GetComponent<Button>().onClick.AddListener(() => 
             {
-                if (cameraController.viewAngle == ViewAngle.Side)
+                if (levelCreator.viewAngle == ViewAngle.Side)
                 {
-                    cameraController.viewAngle = ViewAngle.Top;
+                    levelCreator.viewAngle = ViewAngle.Top;
                     viewAngleBtnText.text = "顶视";
                 }
                 else
                 {
-                    cameraController.viewAngle = ViewAngle.Side;
+                    levelCreator.viewAngle = ViewAngle.Side;
                     viewAngleBtnText.text = "侧视";
                 }
             });
 
             _distanceValue = transform.Find("DistanceValue").GetComponent<Slider>();
-            _distanceValue.value = cameraController.cameraDistance;
+            _distanceValue.value = levelCreator.cameraDistance;
             _distanceValue.onValueChanged.AddListener((value) => 
             {
-                cameraController.cameraDistance = value;
+                levelCreator.cameraDistance = value;
             });
         }
 

@@ -103,19 +103,19 @@ namespace Daldatix.PlayTheBall.UI.Views {
             }
         }
 
-        private IEnumerator FadeCanvasGroup(CanvasGroup canvas, float target, float time, System.Action onFinished = null) {
-            float initial = canvas.alpha;
+        private IEnumerator FadeCanvasGroup(CanvasGroup canvasGroup, float target, float time, System.Action onFinished = null) {
+            float initial = canvasGroup.alpha;
             float delta = target - initial;
 
             float timer = 0;
 
             while (timer < time) {
-                canvas.alpha = initial + delta * timer / time;
+                canvasGroup.alpha = initial + delta * timer / time;
                 timer += Time.deltaTime;
                 yield return null;
             }
 
-            canvas.alpha = target;
+            canvasGroup.alpha = target;
 
             onFinished?.Invoke();
         }
