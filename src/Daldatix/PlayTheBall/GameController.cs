@@ -587,8 +587,7 @@ namespace Daldatix.PlayTheBall
         private IEnumerator RecursiveAnnular(IEnumerable<Transform> transforms, Vector3 center, float spreadSpeed, Action<Transform> handler)
         {
             var items = transforms
-                .Select(t => new { t, distance = Vector3.Distance(t.position, center) })
-                .Select(a => Tuple.Create(a.t, a.distance))
+                .Select(t => Tuple.Create(t, Vector3.Distance(t.position, center)))
                 .ToList();
             items.Sort((i1, i2) => i2.Item2.CompareTo(i1.Item2));
 

@@ -36,7 +36,7 @@ namespace Daldatix.PlayTheBall.Gears
 
             Launcher launcher = Instantiate(
                 launcherPrefab, sphere.transform.position, Quaternion.identity, sphere.transform
-            ).GetComponent<Launcher>(); ;
+            ).GetComponent<Launcher>();
 
             // Declared before assignment so the lambda can refer to itself and unsubscribe, which
             // makes onRelease fire only on the first launch.

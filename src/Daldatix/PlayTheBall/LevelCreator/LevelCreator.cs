@@ -244,7 +244,7 @@ namespace Daldatix.PlayTheBall.LevelCreator
 
         public void ActivateGizmo<TGizmo>() where TGizmo : BaseGizmo
         {
-            activeGizmo = (BaseGizmo)GetComponentInChildren<TGizmo>(true);
+            activeGizmo = GetComponentInChildren<TGizmo>(true);
         }
 
         public void SetGizmoToggleEnabled<TGizmo>(bool enabled) where TGizmo : BaseGizmo
@@ -299,12 +299,12 @@ namespace Daldatix.PlayTheBall.LevelCreator
             map.gears = new List<GearData>();
             foreach (Transform t in mapRoot)
             {
-                var cpt = t.GetComponent<GearSelector>();
-                if (cpt == null) continue;
+                var selector = t.GetComponent<GearSelector>();
+                if (selector == null) continue;
 
                 map.gears.Add(new GearData
                 {
-                    id = cpt.gearId,
+                    id = selector.gearId,
                     pos = t.position,
                     rot = t.eulerAngles.y
                 });
@@ -440,13 +440,13 @@ namespace Daldatix.PlayTheBall.LevelCreator
             var meshRenderers = proxy.GetComponentsInChildren<MeshRenderer>();
             foreach(var mr in meshRenderers)
             {
-                foreach(var ass in mr.sharedMaterials)
+                foreach(var material in mr.sharedMaterials)
                 {
                     mr.sharedMaterial = placingGearMaterial;
 
-                    if (ass.HasProperty("_MainTex"))
+                    if (material.HasProperty("_MainTex"))
                     {
-                        var texture = ass.GetTexture("_MainTex");
+                        var texture = material.GetTexture("_MainTex");
                         mr.material.SetTexture("_MainTex", texture);
                     }
                 }

@@ -26,8 +26,7 @@ namespace Daldatix.PlayTheBall.Localization
 
         void OnLanguageChanged(Language language)
         {
-            var text = LanguageManager.instance.GetText(textKey);
-            _text.text = text;
+            _text.text = LanguageManager.instance.GetText(textKey);
         }
     }
 }
